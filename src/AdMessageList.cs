@@ -18,15 +18,14 @@ namespace AdDataDrivenMessaging
 
         /// <summary>
         /// Appends a time stamp, message, source and stack trace, then a dashed separator line, to
-        /// log.txt, resolved against the current working directory. The hour uses the 12-hour "hh"
-        /// form with no AM/PM marker, so 01:00 and 13:00 look the same.
+        /// log.txt, resolved against the current working directory.
         /// </summary>
         static public void WriteToLog(Exception ex)
         {
 
             string stringFormat = "{0} {1} Message: {2} {3} Source: {4} {5} Stack Trace: {6} {7} {8} {9}";
             string formattedString;
-            formattedString = string.Format(stringFormat, DateAndTime.Now.ToString("yyyyMMMdd hh:mm:ss"),  Microsoft.VisualBasic.Constants.vbCrLf, ex.Message, Microsoft.VisualBasic.Constants.vbCrLf, ex.Source, Microsoft.VisualBasic.Constants.vbCrLf, ex.StackTrace, Microsoft.VisualBasic.Constants.vbCrLf, "-------------------------------------------", Microsoft.VisualBasic.Constants.vbCrLf);
+            formattedString = string.Format(stringFormat, DateAndTime.Now.ToString("yyyyMMMdd HH:mm:ss"),  Microsoft.VisualBasic.Constants.vbCrLf, ex.Message, Microsoft.VisualBasic.Constants.vbCrLf, ex.Source, Microsoft.VisualBasic.Constants.vbCrLf, ex.StackTrace, Microsoft.VisualBasic.Constants.vbCrLf, "-------------------------------------------", Microsoft.VisualBasic.Constants.vbCrLf);
             File.AppendAllText("log.txt", formattedString);
         }
 
