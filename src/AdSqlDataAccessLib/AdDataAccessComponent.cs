@@ -52,15 +52,23 @@ namespace AdSqlDataAccessLib
         static public IList ToListOfEntity(Type entityType, DataTable table)
         {
             IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(entityType));
+            Dictionary<PropertyInfo, string> columnNames = new Dictionary<PropertyInfo, string>();
+
+            foreach (PropertyInfo property in entityType.GetProperties())
+            {
+                AdDbColumnInfoAttribute columnInfo = (AdDbColumnInfoAttribute)Attribute.GetCustomAttribute(property, typeof(AdDbColumnInfoAttribute));
+                if (columnInfo != null)
+                    columnNames.Add(property, columnInfo.ColumnName);
+            }
 
             foreach (DataRow row in table.Rows)
             {
                 object entity = Activator.CreateInstance(entityType);
-                foreach (PropertyInfo property in entityType.GetProperties())
+                foreach (KeyValuePair<PropertyInfo, string> column in columnNames)
                 {
-                    AdDbColumnInfoAttribute columnInfo = (AdDbColumnInfoAttribute)Attribute.GetCustomAttribute(property, typeof(AdDbColumnInfoAttribute));
-                    if (columnInfo != null && row[columnInfo.ColumnName] != DBNull.Value)
-                        property.SetValue(entity, row[columnInfo.ColumnName]);
+                    object value = row[column.Value];
+                    if (value != DBNull.Value)
+                        column.Key.SetValue(entity, value);
                 }
                 list.Add(entity);
             }
