@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
@@ -14,7 +15,6 @@ namespace AdDataDrivenMessaging.Tests
     // One class, so the tests that share log.txt and the test rows run one at a time.
     public class AdMessageListTests : IDisposable
     {
-        const string ConnectionString = "Host=localhost;Database=admessages;Username=admessages;Password=admessages";
         static readonly DateTime TestCreatedOn = new DateTime(2026, 1, 2, 13, 4, 5);
 
         static readonly List<sys_Messages> Lookup = new List<sys_Messages>
@@ -40,7 +40,7 @@ namespace AdDataDrivenMessaging.Tests
 
         static long Execute(string sql, params NpgsqlParameter[] parameters)
         {
-            using (var connection = new NpgsqlConnection(ConnectionString))
+            using (var connection = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["DefaultConnection"].ConnectionString))
             using (var command = new NpgsqlCommand(sql, connection))
             {
                 connection.Open();
