@@ -121,7 +121,7 @@ namespace AdDataDrivenMessaging
                 // exactly one test runs per row and the first matching row in list order wins.
                 if (string.IsNullOrEmpty(className) == false && string.IsNullOrEmpty(messageName) == false && messageNumber.HasValue)
                 {
-                    if (message.ClassName == className && message.MessageName == messageName && message.MessageNumber == messageNumber == true)
+                    if (message.ClassName == className && message.MessageName == messageName && message.MessageNumber == messageNumber)
                     {
                         return message.Message;
                     }
@@ -147,7 +147,7 @@ namespace AdDataDrivenMessaging
 
                 if (string.IsNullOrEmpty(className) == false && string.IsNullOrEmpty(messageName) && messageNumber.HasValue)
                 {
-                    if (message.ClassName == className && message.MessageNumber == messageNumber == true)
+                    if (message.ClassName == className && message.MessageNumber == messageNumber)
                     {
                         return message.Message;
                     }
@@ -155,7 +155,7 @@ namespace AdDataDrivenMessaging
 
                 if (string.IsNullOrEmpty(className) && string.IsNullOrEmpty(messageName) == false && messageNumber.HasValue)
                 {
-                    if (message.MessageName == messageName && message.MessageNumber == messageNumber == true)
+                    if (message.MessageName == messageName && message.MessageNumber == messageNumber)
                     {
                         return message.Message;
                     }
@@ -173,7 +173,7 @@ namespace AdDataDrivenMessaging
                 // number resolve to whichever comes first in the list.
                 if (string.IsNullOrEmpty(className) && string.IsNullOrEmpty(messageName) && messageNumber.HasValue)
                 {
-                    if (message.MessageNumber == messageNumber == true)
+                    if (message.MessageNumber == messageNumber)
                     {
                         return message.Message;
                     }
