@@ -24,9 +24,7 @@ namespace AdDataDrivenMessaging
         {
 
             string stringFormat = "{0} {1} Message: {2} {3} Source: {4} {5} Stack Trace: {6} {7} {8} {9}";
-            string formattedString;
-            formattedString = string.Format(stringFormat, DateAndTime.Now.ToString("yyyyMMMdd HH:mm:ss"),  Microsoft.VisualBasic.Constants.vbCrLf, ex.Message, Microsoft.VisualBasic.Constants.vbCrLf, ex.Source, Microsoft.VisualBasic.Constants.vbCrLf, ex.StackTrace, Microsoft.VisualBasic.Constants.vbCrLf, "-------------------------------------------", Microsoft.VisualBasic.Constants.vbCrLf);
-            File.AppendAllText("log.txt", formattedString);
+            File.AppendAllText("log.txt", string.Format(stringFormat, DateAndTime.Now.ToString("yyyyMMMdd HH:mm:ss"),  Microsoft.VisualBasic.Constants.vbCrLf, ex.Message, Microsoft.VisualBasic.Constants.vbCrLf, ex.Source, Microsoft.VisualBasic.Constants.vbCrLf, ex.StackTrace, Microsoft.VisualBasic.Constants.vbCrLf, "-------------------------------------------", Microsoft.VisualBasic.Constants.vbCrLf));
         }
 
         /// <summary>
