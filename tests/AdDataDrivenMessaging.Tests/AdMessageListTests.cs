@@ -54,8 +54,8 @@ namespace AdDataDrivenMessaging.Tests
         {
             Assert.Equal("third", AdMessageList.GetMessage(Lookup, "Form2"));
             Assert.Equal("fourth", AdMessageList.GetMessage(Lookup, "Form2", "Save"));
-            Assert.Equal("second", AdMessageList.GetMessage(Lookup, "Form1", (int?)2));
-            Assert.Equal("second", AdMessageList.GetMessage(Lookup, (int?)2));
+            Assert.Equal("second", AdMessageList.GetMessage(Lookup, "Form1", 2));
+            Assert.Equal("second", AdMessageList.GetMessage(Lookup, 2));
             Assert.Equal("second", AdMessageList.GetMessage(Lookup, " Form1 ", " Save ", 2));
             Assert.Equal("fourth", AdMessageList.GetMessage(Lookup, null, "Save", 3));
             Assert.Equal("third", AdMessageList.GetMessage(Lookup, "", "Load", null));
